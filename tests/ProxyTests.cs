@@ -56,6 +56,8 @@ namespace Tests
             Assert.DoesNotContain("rebuilt", RunHost(folder));
             File.SetLastWriteTime(templatePath, proxyWriteTime.AddMinutes(1));
             Assert.Contains("Schutzeinrichtung_1.Draw rebuilt runs", RunHost(folder));
+            File.Delete(templatePath);
+            Assert.Contains("Schutzeinrichtung_1.Draw rebuilt runs", RunHost(folder));
         }
 
         [Fact]

@@ -30,13 +30,13 @@ namespace Subassembly
             }
             else
             {
-                if (!File.Exists(templatePath))
-                    return;
-
-                DateTime proxyWriteTime = File.GetLastWriteTime(proxyDllPath);
-                DateTime templateWriteTime = File.GetLastWriteTime(templatePath);
-                if (proxyWriteTime < templateWriteTime)
-                    regenerate = true;
+                if (File.Exists(templatePath))
+                {
+                    DateTime proxyWriteTime = File.GetLastWriteTime(proxyDllPath);
+                    DateTime templateWriteTime = File.GetLastWriteTime(templatePath);
+                    if (proxyWriteTime < templateWriteTime)
+                        regenerate = true;
+                }
             }
 
             if (regenerate)
